@@ -13,7 +13,6 @@ using SkiaSharp.Views.Forms;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 
 
 namespace bridetix.Views

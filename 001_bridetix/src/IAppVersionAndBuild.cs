@@ -1,0 +1,8 @@
+namespace bridetix
+{
+    public interface IAppVersionAndBuild
+    {
+        string GetVersionNumber();
+        string GetBuildNumber();
+    }
+}

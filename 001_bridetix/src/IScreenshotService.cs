@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+using Xamarin.Forms;
+
+namespace bridetix
+{
+    public interface IScreenshotService
+    {
+        Task<byte[]> CaptureScrollViewAsync(View view);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace bridetix
+{
+    public interface IUserInformation
+    {
+        Task<string> GetDeviceID();
+        Task<string> GetPrimaryemail();
+        string Id { get; }
+    }
+}
