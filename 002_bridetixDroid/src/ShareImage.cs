@@ -3,7 +3,6 @@ using Android;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Widget;
 using IO = Java.IO;
 using System.IO;
 using Android.Net;
