@@ -1,0 +1,84 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using bridetix;
+using bridetix.Droid;
+using Google.Protobuf;
+using Grpc.Core;
+using PelriRelAuthServer;
+using Xamarin.Forms;
+
+// The app keeps its state in statics, as on a phone: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace bridetix.Tests
+{
+    /// <summary>Starts the app on the stand-in device as the launch example does, each time on a fresh data folder.</summary>
+    static class Phone
+    {
+        public static MainActivity Start(Action<string> beforeStart = null)
+        {
+            var data = Directory.CreateTempSubdirectory("bridetix-").FullName;
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            // A new process would start with these.
+            App.DeviceID = string.Empty;
+            App.flaglogonstatus = false;
+            Forms.AlertAnswer = true;
+            Forms.Alerts.Clear();
+            Xamarin.Essentials.Launcher.Opened.Clear();
+            Android.Content.Context.StartedActivities.Clear();
+            beforeStart?.Invoke(data);
+            var activity = new MainActivity();
+            new Instrumentation().CallActivityOnCreate(activity, null);
+            return activity;
+        }
+
+        public static T Find<T>(string name) => Shell.Current.CurrentPage.FindByName<T>(name);
+
+        public static void Until(Func<bool> condition)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed > TimeSpan.FromSeconds(15))
+                    throw new TimeoutException("the app did not get there");
+                Thread.Sleep(20);
+            }
+        }
+
+        public static string Route => Shell.Current.CurrentState.Location.ToString();
+
+        public static string LastAlert => Forms.Alerts.LastOrDefault()?.Message;
+    }
+
+    /// <summary>The test's own licence server: answers as the test says, and App.ServerPort points at it.</summary>
+    sealed class LicenceServer : IDisposable
+    {
+        readonly Server server;
+
+        public LicenceServer(Func<AuthRequest, AuthReply> auth = null, Func<BigScaleRequest, BigScaleReply> bigScale = null)
+        {
+            var service = ServerServiceDefinition.CreateBuilder();
+            if (auth != null)
+                service.AddMethod(Method<AuthRequest, AuthReply>("RallaFen", "Gann9SquareAuth"), (request, context) => Task.FromResult(auth(request)));
+            if (bigScale != null)
+                service.AddMethod(Method<BigScaleRequest, BigScaleReply>("ECAuth", "BigScale"), (request, context) => Task.FromResult(bigScale(request)));
+            server = new Server { Services = { service.Build() }, Ports = { new ServerPort("localhost", 0, ServerCredentials.Insecure) } };
+            server.Start();
+            App.ServerPort = server.Ports.Single().BoundPort;
+        }
+
+        static Method<TRequest, TReply> Method<TRequest, TReply>(string service, string name)
+            where TRequest : IMessage<TRequest>, new() where TReply : IMessage<TReply>, new() =>
+            new Method<TRequest, TReply>(MethodType.Unary, "PelriRelAuthServer." + service, name, Marshal<TRequest>(), Marshal<TReply>());
+
+        static Marshaller<T> Marshal<T>() where T : IMessage<T>, new() =>
+            Marshallers.Create(message => message.ToByteArray(), new MessageParser<T>(() => new T()).ParseFrom);
+
+        public void Dispose() => server.KillAsync().Wait();
+    }
+}
