@@ -111,7 +111,8 @@ namespace Xamarin.Forms.Platform.Android
         static void ShowCurrentPage(Shell shell)
         {
             var page = ((IShellContentController)shell.CurrentItem.CurrentItem.CurrentItem).GetOrCreateContent();
-            Enable(shell);
+            shell.IsPlatformEnabled = true;
+            Enable(page);
             var metrics = global::Android.App.Application.Context.Resources.DisplayMetrics;
             page.Layout(new Rectangle(0, 0, metrics.WidthPixels / metrics.Density, metrics.HeightPixels / metrics.Density));
         }
