@@ -198,21 +198,27 @@ namespace Android.Accounts
         public string Type { get; }
     }
 
+    /// <summary>The device's accounts, kept in a file beside the app's data.</summary>
     public class AccountManager
     {
-        static readonly AccountManager device = new AccountManager();
-        readonly List<Account> accounts = new List<Account>();
+        static string AccountsFile => Path.Combine(Android.App.Application.Context.DataDir, "accounts");
 
-        public static AccountManager Get(Android.Content.Context context) => device;
+        public static AccountManager Get(Android.Content.Context context) => new AccountManager();
 
         public bool AddAccountExplicitly(Account account, string password, Android.OS.Bundle userdata)
         {
-            if (accounts.Any(a => a.Name == account.Name && a.Type == account.Type))
+            if (GetAccountsByType(account.Type).Any(a => a.Name == account.Name))
                 return false;
-            accounts.Add(account);
+            Directory.CreateDirectory(Path.GetDirectoryName(AccountsFile));
+            File.AppendAllLines(AccountsFile, new[] { account.Type + "\t" + account.Name });
             return true;
         }
 
-        public Account[] GetAccountsByType(string type) => accounts.Where(a => a.Type == type).ToArray();
+        public Account[] GetAccountsByType(string type) =>
+            (File.Exists(AccountsFile) ? File.ReadAllLines(AccountsFile) : new string[0])
+                .Select(line => line.Split('\t'))
+                .Where(fields => fields[0] == type)
+                .Select(fields => new Account(fields[1], fields[0]))
+                .ToArray();
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for the Xamarin.Forms Android platform on the stand-in device. Forms.Init installs the
 // platform services and shows every alert (printed, kept in Forms.Alerts, answered with
 // Forms.AlertAnswer); LoadApplication does the renderer's part that Forms core lacks: it creates the
-// Shell's current page after the start and after every navigation and lays it out at the display
-// size, so pages appear and views have sizes.
+// Shell's current page with the first frame after the start (on another thread) and after
+// every navigation, and lays it out at the display size, so pages appear and views have sizes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -102,8 +102,17 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             var shell = (Shell)application.MainPage;
-            shell.Navigated += (sender, e) => ShowCurrentPage(shell);
-            ShowCurrentPage(shell);
+            shell.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(Shell.CurrentState))
+                    ShowCurrentPage(shell);
+            };
+            // As on Android, the first page comes with the first frame, a vsync (16 ms) after OnCreate.
+            new Thread(() =>
+            {
+                Thread.Sleep(16);
+                ShowCurrentPage(shell);
+            }).Start();
         }
 
         public void OnBackPressed() => Application.Current.MainPage.SendBackButtonPressed();

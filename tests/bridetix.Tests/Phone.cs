@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -34,10 +35,24 @@ namespace bridetix.Tests
             beforeStart?.Invoke(data);
             var activity = new MainActivity();
             new Instrumentation().CallActivityOnCreate(activity, null);
+            Until(() => Shell.Current.CurrentPage?.Width > 0);
             return activity;
         }
 
         public static T Find<T>(string name) => Shell.Current.CurrentPage.FindByName<T>(name);
+
+        public static IEnumerable<T> All<T>(Element element = null)
+        {
+            foreach (var child in ((IElementController)(element ?? Shell.Current.CurrentPage)).LogicalChildren)
+            {
+                if (child is T found)
+                    yield return found;
+                foreach (var inner in All<T>(child))
+                    yield return inner;
+            }
+        }
+
+        public static void Click(string name) => ((IButtonController)Find<Button>(name)).SendClicked();
 
         public static void Until(Func<bool> condition)
         {
@@ -45,7 +60,7 @@ namespace bridetix.Tests
             while (!condition())
             {
                 if (clock.Elapsed > TimeSpan.FromSeconds(15))
-                    throw new TimeoutException("the app did not get there");
+                    throw new TimeoutException($"the app did not get there; it is on {Route}");
                 Thread.Sleep(20);
             }
         }
