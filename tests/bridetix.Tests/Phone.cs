@@ -39,6 +39,14 @@ namespace bridetix.Tests
             return activity;
         }
 
+        public static void SaveProfile(string registerID, string tmpID)
+        {
+            var storage = new RedCorners.Components.ObjectStorage<Profile>();
+            storage.Data.registerID = registerID;
+            storage.Data.tmpID = tmpID;
+            storage.Save();
+        }
+
         public static T Find<T>(string name) => Shell.Current.CurrentPage.FindByName<T>(name);
 
         public static IEnumerable<T> All<T>(Element element = null)

@@ -11,14 +11,6 @@ namespace bridetix.Tests
 {
     public class RegisterTests
     {
-        static void SaveProfile(string registerID, string tmpID)
-        {
-            var storage = new ObjectStorage<Profile>();
-            storage.Data.registerID = registerID;
-            storage.Data.tmpID = tmpID;
-            storage.Save();
-        }
-
         static Profile Saved => new ObjectStorage<Profile>().Data;
 
         // Starts the app and waits, as a person would, until the page has filled in the email.
@@ -43,7 +35,7 @@ namespace bridetix.Tests
             Assert.Equal(App.DeviceID, Phone.Find<Label>("LblDeviceID").Text);
             Assert.Equal("登記註冊", Phone.Find<Button>("BtnRegister").Text);
 
-            StartUnregistered(data => SaveProfile(null, "earlier@example.com"));
+            StartUnregistered(data => Phone.SaveProfile(null, "earlier@example.com"));
             Assert.Equal("earlier@example.com", Email);
         }
 
@@ -52,7 +44,7 @@ namespace bridetix.Tests
         {
             AuthRequest sent = null;
             using var server = new LicenceServer(auth: request => { sent = request; return new AuthReply { Result = true }; });
-            Phone.Start(data => SaveProfile("owner@example.com", null));
+            Phone.Start(data => Phone.SaveProfile("owner@example.com", null));
 
             Phone.Until(() => Shell.Current.CurrentPage is MainPage);
             Assert.Equal("//mainpage", Phone.Route);
@@ -67,7 +59,7 @@ namespace bridetix.Tests
         public void A_saved_registration_that_the_server_refuses_shows_its_message()
         {
             using var server = new LicenceServer(auth: request => new AuthReply { Result = false, Message = "not licensed" });
-            Phone.Start(data => SaveProfile("owner@example.com", null));
+            Phone.Start(data => Phone.SaveProfile("owner@example.com", null));
 
             Phone.Until(() => Forms.Alerts.Count > 0);
             Assert.Equal("not licensed", Phone.LastAlert);
@@ -121,7 +113,7 @@ namespace bridetix.Tests
         [Fact]
         public void Exit_after_confirming_with_an_empty_email_clears_the_saved_ids()
         {
-            StartUnregistered(data => SaveProfile(null, "earlier@example.com"));
+            StartUnregistered(data => Phone.SaveProfile(null, "earlier@example.com"));
             Email = "";
             Phone.Click("BtnExit");
 
