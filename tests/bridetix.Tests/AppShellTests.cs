@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using bridetix.Views;
 using PelriRelAuthServer;
 using Xamarin.Forms;
@@ -8,7 +9,7 @@ namespace bridetix.Tests
     public class AppShellTests
     {
         [Fact]
-        public void Back_pops_closes_the_flyout_returns_to_the_main_page_or_asks_to_leave()
+        public async Task Back_pops_closes_the_flyout_returns_to_the_main_page_or_asks_to_leave()
         {
             var logins = 0;
             using var server = new LicenceServer(auth: request => { logins++; return new AuthReply { Result = true }; });
@@ -16,7 +17,7 @@ namespace bridetix.Tests
             Forms.AlertAnswer = false;
             Phone.Until(() => Shell.Current.CurrentPage is MainPage);
 
-            Shell.Current.Navigation.PushAsync(new ContentPage()).Wait();
+            await Shell.Current.Navigation.PushAsync(new ContentPage());
             Assert.Equal(2, Shell.Current.Navigation.NavigationStack.Count);
             activity.OnBackPressed();
             Phone.Until(() => Shell.Current.Navigation.NavigationStack.Count == 1);

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
-using bridetix;
 using bridetix.Droid;
 using Google.Protobuf;
 using Grpc.Core;
