@@ -129,7 +129,7 @@ namespace Android.Content.PM
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
             var manifest = Context.Manifest;
-            if (packageName != (string)manifest.Attribute("package"))
+            if (packageName != Android.App.Application.Context.PackageName)
                 throw new ArgumentException("NameNotFoundException: " + packageName);
             return new PackageInfo
             {
