@@ -16,7 +16,7 @@ namespace bridetix.Tests
         {
             using var server = new LicenceServer(auth: request => new AuthReply { Result = true });
             Phone.Start(data => Phone.SaveProfile("owner@example.com", null));
-            Phone.Until(() => Shell.Current.CurrentPage is MainPage);
+            Phone.UntilLoggedIn();
             ((IShellController)Shell.Current).OnFlyoutItemSelected(Shell.Current.Items[2]);
             Phone.Until(() => Shell.Current.CurrentPage is AboutPage);
 

@@ -15,7 +15,7 @@ namespace bridetix.Tests
             using var server = new LicenceServer(auth: request => { logins++; return new AuthReply { Result = true }; });
             var activity = Phone.Start(data => Phone.SaveProfile("owner@example.com", null));
             Forms.AlertAnswer = false;
-            Phone.Until(() => Shell.Current.CurrentPage is MainPage);
+            Phone.UntilLoggedIn();
 
             await Shell.Current.Navigation.PushAsync(new ContentPage());
             Assert.Equal(2, Shell.Current.Navigation.NavigationStack.Count);

@@ -23,7 +23,7 @@ namespace bridetix.Tests
         MainActivity OpenMainPage()
         {
             var activity = Phone.Start(data => Phone.SaveProfile("owner@example.com", null));
-            Phone.Until(() => Shell.Current.CurrentPage is MainPage);
+            Phone.UntilLoggedIn();
             Phone.Find<SKCanvasView>("CanvasView").PaintSurface += (sender, e) => painted = SKBitmap.FromImage(e.Surface.Snapshot());
             return activity;
         }

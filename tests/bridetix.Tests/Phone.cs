@@ -38,6 +38,14 @@ namespace bridetix.Tests
             return activity;
         }
 
+        // The saved registration logs in from the register page, which stops its indicator once the Shell has finished going to the main page.
+        public static void UntilLoggedIn()
+        {
+            Until(() => Shell.Current.CurrentPage is bridetix.Views.MainPage);
+            var register = ((IShellContentController)Shell.Current.Items[0].CurrentItem.CurrentItem).Page;
+            Until(() => !register.FindByName<ActivityIndicator>("defaultActivityIndicator").IsRunning);
+        }
+
         public static void SaveProfile(string registerID, string tmpID)
         {
             var storage = new RedCorners.Components.ObjectStorage<Profile>();
