@@ -50,7 +50,7 @@ namespace bridetix
                     var result = await DisplayAlert("注意", "確定要離開程式？", "是", "否");
                     if (result)
                     {
-                        Process.GetCurrentProcess().CloseMainWindow();
+                        DependencyService.Get<ICloseApplication>().CloseApplication();
                     }
                 });
                 return true;
@@ -72,7 +72,7 @@ namespace bridetix
                     var result = await DisplayAlert("注意", "確定要離開程式？", "是", "否");
                     if (result)
                     {
-                        Process.GetCurrentProcess().CloseMainWindow();
+                        DependencyService.Get<ICloseApplication>().CloseApplication();
                     }
                 });
                 return true;

@@ -7,7 +7,7 @@ using Xamarin.Forms.Platform.Android;
 namespace bridetix.Droid
 {
     [Activity(Name = "bridetix.droid.MainActivity", Label = "bridetix", MainLauncher = true)]
-    public class MainActivity : FormsAppCompatActivity
+    public class MainActivity : FormsAppCompatActivity, ICloseApplication
     {
         protected override void OnCreate(Bundle savedInstanceState)
         {
@@ -23,8 +23,12 @@ namespace bridetix.Droid
             DependencyService.Register<IShareImage, ShareImage>();
             DependencyService.Register<IUserInformation, UserInformation>();
             DependencyService.Register<IAppVersionAndBuild, VersionAndBuild_Android>();
+            DependencyService.RegisterSingleton<ICloseApplication>(this);
 
             LoadApplication(new App());
         }
+
+        // A phone app has no main window to close: finishing its activities leaves the app.
+        public void CloseApplication() => FinishAffinity();
     }
 }

@@ -19,6 +19,10 @@ namespace Android.App
     {
         public Window Window { get; } = new Window();
 
+        public bool IsFinishing { get; private set; }
+
+        public void FinishAffinity() => IsFinishing = true;
+
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }

@@ -36,12 +36,20 @@ namespace bridetix.Tests
 
             activity.OnBackPressed();
             Assert.Equal("確定要離開程式？", Phone.LastAlert);
+            Assert.False(activity.IsFinishing);
+            Forms.AlertAnswer = true;
+            activity.OnBackPressed();
+            Assert.True(activity.IsFinishing);
 
             activity = Phone.Start();
             Forms.AlertAnswer = false;
             activity.OnBackPressed();
             Assert.Equal("確定要離開程式？", Phone.LastAlert);
             Assert.Equal("//registerpage", Phone.Route);
+            Assert.False(activity.IsFinishing);
+            Forms.AlertAnswer = true;
+            activity.OnBackPressed();
+            Assert.True(activity.IsFinishing);
         }
     }
 }

@@ -14,10 +14,11 @@ namespace bridetix.Tests
         static Profile Saved => new ObjectStorage<Profile>().Data;
 
         // Starts the app and waits, as a person would, until the page has filled in the email.
-        static void StartUnregistered(System.Action<string> beforeStart = null)
+        static Android.App.Activity StartUnregistered(System.Action<string> beforeStart = null)
         {
-            Phone.Start(beforeStart);
+            var activity = Phone.Start(beforeStart);
             Phone.Until(() => Email != null);
+            return activity;
         }
 
         static string Email
@@ -111,15 +112,16 @@ namespace bridetix.Tests
         }
 
         [Fact]
-        public void Exit_after_confirming_with_an_empty_email_clears_the_saved_ids()
+        public void Exit_after_confirming_leaves_the_app_and_with_an_empty_email_clears_the_saved_ids()
         {
-            StartUnregistered(data => Phone.SaveProfile(null, "earlier@example.com"));
+            var activity = StartUnregistered(data => Phone.SaveProfile(null, "earlier@example.com"));
             Email = "";
             Phone.Click("BtnExit");
 
             Assert.Equal("確定要離開程式？", Phone.LastAlert);
             Assert.Equal("", Saved.tmpID);
             Assert.Equal("", App.TmpID);
+            Assert.True(activity.IsFinishing);
         }
 
         [Fact]

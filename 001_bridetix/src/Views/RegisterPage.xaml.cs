@@ -203,7 +203,7 @@ namespace bridetix.Views
                         storage.Save();
                     }
 
-                    System.Diagnostics.Process.GetCurrentProcess().CloseMainWindow();
+                    DependencyService.Get<ICloseApplication>().CloseApplication();
                 }
             });
         }

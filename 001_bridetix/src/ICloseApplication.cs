@@ -1,0 +1,7 @@
+namespace bridetix
+{
+    public interface ICloseApplication
+    {
+        void CloseApplication();
+    }
+}
