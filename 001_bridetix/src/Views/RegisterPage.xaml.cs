@@ -95,7 +95,7 @@ namespace bridetix.Views
                    await DependencyService.Get<IUserInformation>().GetPrimaryemail().ContinueWith((t) =>
                     {
                         string primaryemail = t.Result;
-                        TxtRegisterEmail.Text = primaryemail;
+                        Device.BeginInvokeOnMainThread(() => TxtRegisterEmail.Text = primaryemail);
 
                     });
                 }
