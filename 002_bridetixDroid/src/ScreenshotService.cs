@@ -90,6 +90,7 @@ namespace bridetix.Droid
                 bitmap.Compress(Bitmap.CompressFormat.Png, 0, outputStream);
                 image = outputStream.ToArray();
             }
+            bitmap.Dispose();
             return image;
         }
     }

@@ -411,6 +411,7 @@ namespace bridetix.Views
                 var reply = await client.BigScaleAsync(
                       new BigScaleRequest() { Softwarename = App.軟體名稱, Email = App.RegisterID, Deviceid1 = App.DeviceID, Numofmatrix = 圈數, Keydata = keydata },
                       new grpc::CallOptions(deadline: System.DateTime.UtcNow.AddSeconds(10)));
+                await channel.ShutdownAsync();
 
 
                 if (reply.Result == true)
