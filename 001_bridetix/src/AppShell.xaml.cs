@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Runtime.CompilerServices;
 using System.Linq;
-using System.Diagnostics;
 
 namespace bridetix
 {
