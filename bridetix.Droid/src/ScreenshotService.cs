@@ -61,7 +61,7 @@ namespace bridetix.Droid
         /// </summary>
         public async Task<byte[]> CaptureScrollViewAsync(Xamarin.Forms.View view)
         {
-            var viewRenderer = (view as Xamarin.Forms.VisualElement).GetRenderer();
+            var viewRenderer = view.GetRenderer();
             View contentView = viewRenderer.View;
             Bitmap bitmap = Bitmap.CreateBitmap(contentView.Width, contentView.Height, Bitmap.Config.Argb8888);
             Canvas canvas = new Canvas(bitmap);

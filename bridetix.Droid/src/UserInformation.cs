@@ -9,7 +9,6 @@ using Android.Provider;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using Plugin.CurrentActivity;
-using Xamarin.Forms.Platform.Android;
 
 namespace bridetix.Droid
 {
@@ -23,7 +22,7 @@ namespace bridetix.Droid
         /// </summary>
         public async Task<string> GetPrimaryemail()
         {
-            var activity = (CrossCurrentActivity.Current.Activity as FormsAppCompatActivity);
+            var activity = CrossCurrentActivity.Current.Activity;
             if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
             {
                 // Asks only when not granted and no rationale is due; once a rationale is due, no

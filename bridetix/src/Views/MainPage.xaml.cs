@@ -175,7 +175,7 @@ namespace bridetix.Views
         }
         private void CanvasView_OnPaintSurface(object sender, SKPaintSurfaceEventArgs e)
         {
-            SKSurface surface = ((SKPaintSurfaceEventArgs)e).Surface;
+            SKSurface surface = e.Surface;
             SKCanvas canvas = surface.Canvas;
 
 
