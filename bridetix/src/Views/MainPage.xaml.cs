@@ -204,7 +204,6 @@ namespace bridetix.Views
             float gridSize = viewMinDimension - marginX - marginY;
             cols = rows = nbOfMatrix = 2 * 圈數 + 1;
             cellSize = gridSize / rows; //將正方形邊分成n等份
-            var gridSizeFloat = (float)e.Info.Width / (float)viewMinDimension;
             canvas.Scale(1f);
             canvas.Clear(SKColors.White);
 
@@ -367,8 +366,7 @@ namespace bridetix.Views
         internal static bool IsNumeric(string strNum)
         {
             int value;
-            bool canConvert = int.TryParse(strNum, out value);
-            return canConvert;
+            return int.TryParse(strNum, out value);
         }
 
         private async void btn推算_OnClicked(object sender, EventArgs e)

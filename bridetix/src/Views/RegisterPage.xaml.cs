@@ -223,17 +223,17 @@ namespace bridetix.Views
 
         void LineImageButton_Clicked(System.Object sender, System.EventArgs e)
         {
-            var task = Launcher.TryOpenAsync("https://line.example/ti/p/contact");
+            Launcher.TryOpenAsync("https://line.example/ti/p/contact");
         }
 
         void BlogImageButton_Clicked(System.Object sender, System.EventArgs e)
         {
-            var task = Launcher.TryOpenAsync("http://blog.vendor.example");
+            Launcher.TryOpenAsync("http://blog.vendor.example");
         }
 
         void FBImageButton_Clicked(System.Object sender, System.EventArgs e)
         {
-            var task = Launcher.TryOpenAsync("https://social.example/groups/community");
+            Launcher.TryOpenAsync("https://social.example/groups/community");
         }
     }
 }
