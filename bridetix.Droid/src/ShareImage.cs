@@ -34,7 +34,7 @@ namespace bridetix.Droid
                 var imageIntent = new Intent(Intent.ActionSend);
                 Android.Net.Uri uri;
                 IO.File imageFilePath = new IO.File(myFilePath);
-                if ((int)Build.VERSION.SdkInt < 24)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.N)
                 {
                     uri = Android.Net.Uri.FromFile(imageFilePath);
                 }else
@@ -77,7 +77,7 @@ namespace bridetix.Droid
                 var imageIntent = new Intent(Intent.ActionSend);
                 Android.Net.Uri uri;
                 IO.File imageFilePath = new IO.File(myFilePath);
-                if ((int)Build.VERSION.SdkInt < 24)
+                if (Build.VERSION.SdkInt < BuildVersionCodes.N)
                 {
                     uri = Android.Net.Uri.FromFile(imageFilePath);
                 }

@@ -23,7 +23,7 @@ namespace bridetix.Droid
         public async Task<string> GetPrimaryemail()
         {
             var activity = CrossCurrentActivity.Current.Activity;
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M)
             {
                 // Asks only when not granted and no rationale is due; once a rationale is due, no
                 // request is made.

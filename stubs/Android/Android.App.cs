@@ -50,6 +50,8 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        M = 23,
+        N = 24,
         R = 30,
     }
 
