@@ -13,6 +13,10 @@ namespace bridetix.Views
             InitializeComponent();
         }
 
+        /// <summary>
+        /// Refills the labels every time the page is shown, so a registration changed elsewhere
+        /// appears without rebuilding the page.
+        /// </summary>
         protected override void OnAppearing()
         {
             LblVersion.Text = App.appVersionNumber;
@@ -22,10 +26,6 @@ namespace bridetix.Views
             base.OnAppearing();
         }
 
-        /// <summary>
-        /// Refills the labels every time the page is shown, so a registration changed elsewhere
-        /// appears without rebuilding the page.
-        /// </summary>
         private async void BtnReset_OnClicked(object sender, EventArgs e)
         {
             // TmpID must take the old RegisterID before RegisterID is cleared; if RegisterID is
